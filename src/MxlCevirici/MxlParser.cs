@@ -21,7 +21,7 @@ namespace ObleRio.MxlCevirici
             var rows = FindRows(tree);
             // With no recognisable row group, readable text is returned instead of an empty table.
             if (rows.Count == 0)
-                return (ExtractText(data), $"Cədvəl strukturu tanınmadı — mətn hücrələri çıxarıldı ({enc}).");
+                return (ExtractText(data, raw), $"Cədvəl strukturu tanınmadı — mətn hücrələri çıxarıldı ({enc}).");
             Normalize(rows);
             return (rows, $"{rows.Count} sətir bərpa edildi (mətn serializasiyası, {enc}).");
         }
@@ -140,14 +140,14 @@ namespace ObleRio.MxlCevirici
         /// </summary>
         private static bool IsNum(string s) => s.Length > 0 && s.All(c => char.IsDigit(c) || c == '.' || c == '-');
 
-        // Yedək: faylı UTF-16 kimi oxuyub oxuna bilən mətn parçalarını çıxarır (ən çox 500)
-        private static List<string[]> ExtractText(byte[] d)
+        // Yedək: oxuna bilən mətn parçalarını çıxarır (ən çox 500); mətn verilməyibsə, fayl UTF-16 kimi oxunur
+        private static List<string[]> ExtractText(byte[] d, string t = null)
         {
             List<string[]> r = new List<string[]>();
-            // The bytes are always read as UTF-16 LE, whatever encoding was detected; runs of at
+            // Without decoded text (the binary case) the bytes are read as UTF-16 LE; runs of at
             // least 2 printable characters, ended by a control character or U+FFFD, each become
             // one row.
-            string t; try { t = Encoding.Unicode.GetString(d); } catch { t = Encoding.UTF8.GetString(d); }
+            if (t == null) try { t = Encoding.Unicode.GetString(d); } catch { t = Encoding.UTF8.GetString(d); }
             StringBuilder cur = new StringBuilder();
             foreach (char c in t)
             {
