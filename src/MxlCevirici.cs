@@ -171,8 +171,12 @@ namespace ObleRio
                     RECT rc;
                     // Attribute 9 returns the visible frame without the invisible resize border
                     // that Bounds includes; if the call fails, Bounds is used as it is.
-                    if (DwmGetWindowAttribute(toCapture.Handle, 9 /*EXTENDED_FRAME_BOUNDS*/, out rc, Marshal.SizeOf(typeof(RECT))) == 0)
-                        r = Rectangle.FromLTRB(rc.L, rc.T, rc.R, rc.B);
+                    try
+                    {
+                        if (DwmGetWindowAttribute(toCapture.Handle, 9 /*EXTENDED_FRAME_BOUNDS*/, out rc, Marshal.SizeOf(typeof(RECT))) == 0)
+                            r = Rectangle.FromLTRB(rc.L, rc.T, rc.R, rc.B);
+                    }
+                    catch (DllNotFoundException) { }
                     using (Bitmap bmp = new Bitmap(r.Width, r.Height))
                     {
                         using (Graphics g = Graphics.FromImage(bmp))
