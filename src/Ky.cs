@@ -37,7 +37,7 @@ namespace ObleRio
         /// <summary>Mətnə görə ölçülən düymə; əsas düymə qırmızı fonda ağ yazı ilə.</summary>
         public static Button Btn(string text, bool primary, EventHandler click)
         {
-            Button b = new Button { Text = text, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Padding = new Padding(8, 2, 8, 2), Font = UiFont, Cursor = Cursors.Hand };
+            Button b = new Button { Text = text, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Padding = new Padding(8, 2, 8, 2), Cursor = Cursors.Hand };
             if (primary)
             {
                 b.FlatStyle = FlatStyle.Flat;

@@ -38,6 +38,6 @@ public class KyTests
         Ky.OpenUrl("https://oblerio.example");
     }
 
-    internal static Control[] Descendants(Control c) =>
+    private static Control[] Descendants(Control c) =>
         c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Descendants(x))).ToArray();
 }
