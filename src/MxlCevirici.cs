@@ -261,7 +261,7 @@ namespace ObleRio
 
             Panel sep = new Panel { Size = new Size(640, 3), Margin = new Padding(0, 14, 0, 10) };
             // Same 62/38 red and yellow split as the window stripe, but 3 px high.
-            sep.Paint += (s, e) => { e.Graphics.FillRectangle(new SolidBrush(Ky.Red), 0, 0, sep.Width * 62 / 100, 3); e.Graphics.FillRectangle(new SolidBrush(Ky.Yellow), sep.Width * 62 / 100, 0, sep.Width, 3); };
+            sep.Paint += (s, e) => { using (SolidBrush red = new SolidBrush(Ky.Red), yellow = new SolidBrush(Ky.Yellow)) { e.Graphics.FillRectangle(red, 0, 0, sep.Width * 62 / 100, 3); e.Graphics.FillRectangle(yellow, sep.Width * 62 / 100, 0, sep.Width, 3); } };
             root.Controls.Add(sep);
 
             root.Controls.Add(L("ObleRio – 1C proqramlaşdırma və təhsil mərkəzi", Ky.UiBold, Ky.Red, 640, new Padding(0, 0, 0, 6)));
