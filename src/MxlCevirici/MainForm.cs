@@ -47,6 +47,7 @@ namespace ObleRio.MxlCevirici
             for (int i = 0, n = rows.Count == 0 ? 0 : rows.Max(r => r.Length); i < n; i++)
                 Grid.Columns.Add("c" + i, (i + 1).ToString());
             foreach (string[] r in rows) Grid.Rows.Add(r);
+            Grid.AutoResizeColumns();
             _path = path;
             Status = Path.GetFileName(path) + ": " + note;
         }
