@@ -80,8 +80,8 @@ namespace ObleRio
                 // stripe that is 620 px red and 380 px yellow, with integer division rounding red
                 // down.
                 int w = stripe.Width * 62 / 100;
-                using (System.Drawing.SolidBrush red = new System.Drawing.SolidBrush(Ky.Red)) e.Graphics.FillRectangle(red, 0, 0, w, 4);
-                using (System.Drawing.SolidBrush yel = new System.Drawing.SolidBrush(Ky.Yellow)) e.Graphics.FillRectangle(yel, w, 0, stripe.Width - w, 4);
+                using (SolidBrush red = new SolidBrush(Ky.Red)) e.Graphics.FillRectangle(red, 0, 0, w, 4);
+                using (SolidBrush yel = new SolidBrush(Ky.Yellow)) e.Graphics.FillRectangle(yel, w, 0, stripe.Width - w, 4);
             };
             // Docked panels do not repaint fully on resize, so without this the split point would
             // stay at the old width.
@@ -251,7 +251,7 @@ namespace ObleRio
             PictureBox logo = new PictureBox { Image = Ky.Logo, SizeMode = PictureBoxSizeMode.Zoom, Size = new Size(200, 200), Margin = new Padding(0, 0, 16, 0) };
             FlowLayoutPanel txt = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = new Padding(0) };
             // MaximumSize with height 0 caps the width and lets the label wrap and grow downward.
-            Label L(string t, Font n, Color p, int w, Padding m) { return new Label { Text = t, Font = n, ForeColor = p, AutoSize = true, MaximumSize = new Size(w, 0), Margin = m }; }
+            Label L(string t, Font f, Color c, int w, Padding m) { return new Label { Text = t, Font = f, ForeColor = c, AutoSize = true, MaximumSize = new Size(w, 0), Margin = m }; }
             txt.Controls.Add(L(app, Ky.TitleFont, Ky.Dark, 424, new Padding(0, 4, 0, 2)));
             txt.Controls.Add(L("Versiya " + Ky.Version + " · pulsuz tətbiq", Ky.SubFont, Ky.Gray, 424, new Padding(2, 0, 0, 10)));
             txt.Controls.Add(L(aboutApp, Ky.UiFont, Ky.Dark, 424, new Padding(2, 0, 0, 0)));
